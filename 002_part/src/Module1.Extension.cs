@@ -9,6 +9,8 @@ using System.Text;
 /// </summary>
 internal unsafe partial class Module1
 {
+    // The slots for AIR's FREContextInitializer and FREContextFinalizer are void**, since Mono
+    // can't compile pointers to function pointer types.
     internal static void NativeWebViewExtInitializer(void** extDataToSet, void** ctxInitializerToSet, void** ctxFinalizerToSet)
     {
         // The resolver comes first, so that the library's assemblies load from the extension's
