@@ -84,9 +84,9 @@ namespace nativewebviewlibrary
 			double LogicalDPIRatio = WinAPI.GetDeviceCaps (desktop, 90) / 96.0;
             
 
-			// The HDC must be released before returning; the Graphics object itself is never
-			// disposed here.
+			// The HDC must be released before the Graphics object is disposed.
 			graphics.ReleaseHdc ();
+			graphics.Dispose ();
             if (LogicalDPIRatio > 1)
             {
                 return LogicalDPIRatio;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
@@ -33,7 +34,7 @@ namespace nativewebviewlibrary.cef
         class CookieMonster : ICookieVisitor
         {
             private readonly List<Tuple<string, string>> cookies = new List<Tuple<string, string>>();
-            private readonly ManualResetEvent gotAllCookies = new ManualResetEvent(false);
+            private readonly ManualResetEventSlim gotAllCookies = new ManualResetEventSlim(false);
 
             public bool Visit(Cookie cookie, int count, int total, ref bool deleteCookie)
             {
@@ -56,7 +57,7 @@ namespace nativewebviewlibrary.cef
             {
                 // There is no timeout: this returns only after Visit reaches the last cookie or
                 // Dispose sets the event.
-                gotAllCookies.WaitOne();
+                gotAllCookies.Wait();
             }
 
             public IEnumerable<Tuple<string, string>> NamesValues
@@ -738,8 +739,8 @@ namespace nativewebviewlibrary.cef
             try
             {
                 _capturedBitmapData = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                var m_graphics = Graphics.FromImage(_capturedBitmapData);
-                m_graphics.CopyFromScreen(rc.left + hestDeltaX, rc.top + hestDeltaY, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
+                using (var m_graphics = Graphics.FromImage(_capturedBitmapData))
+                    m_graphics.CopyFromScreen(rc.left + hestDeltaX, rc.top + hestDeltaY, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
                 _extContext.dispatchEvent("drawViewportComplete", NativeWebViewEvent.formatWebViewForEvent(this));
             } catch (Exception e)
             {
@@ -768,13 +769,13 @@ namespace nativewebviewlibrary.cef
 
         public void scrollTo(double x, double y, bool animated)
         {
-            var jsScript = String.Format("window.scrollTo( {0}, {1} );", x, y);
+            var jsScript = String.Format(CultureInfo.InvariantCulture, "window.scrollTo( {0}, {1} );", x, y);
             _browser.EvaluateScriptAsync(jsScript);
         }
 
         public void scrollBy(double x, double y, bool animated)
         {
-            var jsScript = String.Format("window.scrollBy( {0}, {1} );", x, y);
+            var jsScript = String.Format(CultureInfo.InvariantCulture, "window.scrollBy( {0}, {1} );", x, y);
             _browser.EvaluateScriptAsync(jsScript);
         }
 
@@ -789,11 +790,18 @@ namespace nativewebviewlibrary.cef
 
                 // "complete" is dispatched only after _htmlSource has been replaced, so the host
                 // sees the new source when it handles the event. The continuation runs off the
-                // calling thread.
+                // calling thread; a failed or cancelled read goes to the host's exception handler.
                 _browser.GetSourceAsync().ContinueWith((taskHtml) =>
                 {
-                    _htmlSource = taskHtml.Result;
-                    _extContext.dispatchEvent("complete", NativeWebViewEvent.formatWebViewForCompleteEvent(this, _browser.Address));
+                    try
+                    {
+                        _htmlSource = taskHtml.Result;
+                        _extContext.dispatchEvent("complete", NativeWebViewEvent.formatWebViewForCompleteEvent(this, _browser.Address));
+                    }
+                    catch (Exception ex)
+                    {
+                        _extContext.handleException(ex);
+                    }
                 });
             }
         }

@@ -106,7 +106,7 @@ namespace nativewebviewlibrary.cef
         {
             string extensionPackagePath = FREPathUtils.getExtensionPackagePath();
             var platformFolder = Environment.Is64BitProcess ? "x86-64" : "x86";
-            foreach (var path in Directory.GetDirectories(extensionPackagePath))
+            foreach (var path in Directory.Exists(extensionPackagePath) ? Directory.GetDirectories(extensionPackagePath) : new string[0])
             {
                 if (File.Exists(path + "\\META-INF\\ANE\\Windows-" + platformFolder + "\\CefSharp.BrowserSubprocess.exe"))
                 {
