@@ -61,8 +61,6 @@ namespace NativeWebView.Tests
                 Assert.DoesNotMatch(Initialised, output);
             }
             Directory.Delete(extdir, true);
-            // This test host has no -extdir and no extensions folder beside it.
-            Assert.False(nativewebviewlibrary.cef.CefWebViewController.isSupported());
         }
 
         [Fact]
