@@ -91,14 +91,14 @@ internal unsafe partial class Module1
         return @result;
     }
 
-    internal static void* amw(bool @value)
+    internal static void* newBoolObject(bool @value)
     {
         void* @result = null;
         FRENewObjectFromBool(@value ? 1u : 0u, &@result);
         return @result;
     }
 
-    internal static void* anb(string @value)
+    internal static void* newStringObject(string @value)
     {
         void* @result = null;
         var @bytes = Encoding.UTF8.GetBytes(@value);
@@ -109,7 +109,7 @@ internal unsafe partial class Module1
         return @result;
     }
 
-    internal static int ang(void* @object)
+    internal static int asId(void* @object)
     {
         return asInt(@object, 0);
     }

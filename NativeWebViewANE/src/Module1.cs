@@ -14,10 +14,10 @@ internal unsafe partial class Module1
     internal static int uninitializeStarted;
 
     [FixedAddressValueType]
-    internal static b.Progress nativeProgress;
+    internal static CrtImplementationDetails.Progress nativeProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress vtableProgress;
+    internal static CrtImplementationDetails.Progress vtableProgress;
 
     [FixedAddressValueType]
     internal static int domainInitialized;
@@ -26,10 +26,10 @@ internal unsafe partial class Module1
     internal static bool domainEntered;
 
     [FixedAddressValueType]
-    internal static b.Progress processProgress;
+    internal static CrtImplementationDetails.Progress processProgress;
 
     [FixedAddressValueType]
-    internal static b.Progress domainProgress;
+    internal static CrtImplementationDetails.Progress domainProgress;
 
     [FixedAddressValueType]
     internal static delegate*<void>* @__onexitend_app_domain;
@@ -86,22 +86,22 @@ internal unsafe partial class Module1
     [DllImport("*", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int codecvtOut(std.co* @p0, _Mbstatet* @p1, char* @p2, char* @p3, char** @p4, sbyte* @p5, sbyte* @p6, sbyte** @p7);
+    internal static extern int codecvtOut(std.codecvt* @p0, _Mbstatet* @p1, char* @p2, char* @p3, char** @p4, sbyte* @p5, sbyte* @p6, sbyte** @p7);
 
     [DllImport("*", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern std.co* codecvtConstruct(std.co* @p0, ulong @p1);
+    internal static extern std.codecvt* codecvtConstruct(std.codecvt* @p0, ulong @p1);
 
     [DllImport("*", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void codecvtDestruct(std.co* @p0);
+    internal static extern void codecvtDestruct(std.codecvt* @p0);
 
     [DllImport("*", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern std.eh* exceptionConstruct(std.eh* @p0, sbyte* @p1);
+    internal static extern std.exception* exceptionConstruct(std.exception* @p0, sbyte* @p1);
 
     [DllImport("*", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImplAttribute(MethodImplOptions.Unmanaged)]
@@ -343,7 +343,7 @@ internal unsafe partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void @__security_init_cookie();
 
-    internal static void* @new(ulong @__unnamed000, void* @_Where, e.__clr_placement_new_t @__unnamed002)
+    internal static void* @new(ulong @__unnamed000, void* @_Where, CrtImplementationDetails.__clr_placement_new_t @__unnamed002)
     {
         return @_Where;
     }
@@ -411,32 +411,32 @@ internal unsafe partial class Module1
     /// <summary>
     /// 0 marks a variable-width encoding. codecvtMaxLength allows up to 6 bytes for one char.
     /// </summary>
-    internal static int codecvtEncoding(std.ct* @t)
+    internal static int codecvtEncoding(std.codecvt_utf8* @t)
     {
         return 0;
     }
 
-    internal static int codecvtMaxLength(std.ct* @t)
+    internal static int codecvtMaxLength(std.codecvt_utf8* @t)
     {
         return 6;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool codecvtAlwaysNoconv(std.ct* @t)
+    internal static bool codecvtAlwaysNoconv(std.codecvt_utf8* @t)
     {
         return false;
     }
 
-    internal static int codecvtLength(std.ct* @t, _Mbstatet* @_State, sbyte* @_First1, sbyte* @_Last1, ulong @_Count)
+    internal static int codecvtLength(std.codecvt_utf8* @t, _Mbstatet* @_State, sbyte* @_First1, sbyte* @_Last1, ulong @_Count)
     {
-        return arc(@t, @_State, @_First1, @_Last1, @_Count);
+        return countConvertible(@t, @_State, @_First1, @_Last1, @_Count);
     }
 
     /// <summary>
     /// Nothing is written. The output position stays at the start, and 3 is the standard codecvt
     /// noconv result.
     /// </summary>
-    internal static int codecvtUnshift(std.ct* @t, _Mbstatet* @__unnamed000, sbyte* @_First2, sbyte* @__unnamed002, sbyte** @_Mid2)
+    internal static int codecvtUnshift(std.codecvt_utf8* @t, _Mbstatet* @__unnamed000, sbyte* @_First2, sbyte* @__unnamed002, sbyte** @_Mid2)
     {
         *@_Mid2 = @_First2;
         return 3;
@@ -445,110 +445,110 @@ internal unsafe partial class Module1
     /// <summary>
     /// This does no bounds check. The position must be below the current element count.
     /// </summary>
-    internal static uint* elementAt(std.cv* @t, ulong @_Pos)
+    internal static uint* elementAt(std.uint_vector* @t, ulong @_Pos)
     {
         return *(uint**)@t + @_Pos;
     }
 
-    internal static void emplaceElement(std.cv* @t, uint* @_Val)
+    internal static void emplaceElement(std.uint_vector* @t, uint* @_Val)
     {
-        arf(@t, @_Val);
+        appendElement(@t, @_Val);
     }
 
-    internal static void tidyVector(std.cv* @t)
+    internal static void tidyVector(std.uint_vector* @t)
     {
-        apc(@t);
+        tidy(@t);
     }
 
-    internal static char* wideBuffer(std.cl* @t)
+    internal static char* wideBuffer(std.wstring* @t)
     {
-        return apl((std.eu*)@t);
+        return bufferPointer((std.wstring_val*)@t);
     }
 
-    internal static std.cl* constructWideFill(std.cl* @t, [MarshalAs(UnmanagedType.U2)] char @_Ch)
+    internal static std.wstring* constructWideFill(std.wstring* @t, [MarshalAs(UnmanagedType.U2)] char @_Ch)
     {
-        apg(@t, @_Ch);
+        constructFill(@t, @_Ch);
         return @t;
     }
 
-    internal static sbyte* narrowBuffer(std.ck* @t)
+    internal static sbyte* narrowBuffer(std.@string* @t)
     {
-        return apw((std.ev*)@t);
+        return bufferPointer((std.string_val*)@t);
     }
 
     /// <summary>
     /// Self-assignment returns early. Without the check, releasing the target first would also
     /// release the source before it is copied.
     /// </summary>
-    internal static std.ck* assignNarrow(std.ck* @t, std.ck* @_Right)
+    internal static std.@string* assignNarrow(std.@string* @t, std.@string* @_Right)
     {
         if (@t == @_Right)
         {
             return @t;
         }
-        apn(@t);
-        apt(@t, @_Right);
+        release(@t);
+        copyString(@t, @_Right);
         return @t;
     }
 
-    internal static std.en* constructAllocator(std.en* @t)
+    internal static std.char_allocator* constructAllocator(std.char_allocator* @t)
     {
         return @t;
     }
 
-    internal static void destroyFacet(std.eq* @t)
+    internal static void destroy(std.wstring_pair* @t)
     {
     }
 
-    internal static void destroyFacet(std.er* @t)
+    internal static void destroy(std.string_pair* @t)
     {
     }
 
-    internal static void destroyFacet(std.eu* @t)
+    internal static void destroy(std.wstring_val* @t)
     {
     }
 
-    internal static void destroyFacet(std.ev* @t)
+    internal static void destroy(std.string_val* @t)
     {
     }
 
-    internal static std.fa* asWideAllocator(std.cl* @t)
+    internal static std.wchar_allocator* asWideAllocator(std.wstring* @t)
     {
-        return (std.fa*)@t;
+        return (std.wchar_allocator*)@t;
     }
 
-    internal static void destroyBuffer(std.eu._Bxty* @t)
-    {
-    }
-
-    internal static std.en* asNarrowAllocator(std.ck* @t)
-    {
-        return (std.en*)@t;
-    }
-
-    internal static std.en* asNarrowAllocatorUnchecked(std.ck* @t)
-    {
-        return (std.en*)@t;
-    }
-
-    internal static void destroyBuffer(std.ev._Bxty* @t)
+    internal static void destroyBuffer(std.wstring_val._Bxty* @t)
     {
     }
 
-    internal static std.en* rebindAllocator(std.en* @t, std.en* @_Al)
+    internal static std.char_allocator* asNarrowAllocator(std.@string* @t)
+    {
+        return (std.char_allocator*)@t;
+    }
+
+    internal static std.char_allocator* asNarrowAllocatorUnchecked(std.@string* @t)
+    {
+        return (std.char_allocator*)@t;
+    }
+
+    internal static void destroyBuffer(std.string_val._Bxty* @t)
+    {
+    }
+
+    internal static std.char_allocator* rebindAllocator(std.char_allocator* @t, std.char_allocator* @_Al)
     {
         return @t;
     }
 
     [SpecialName]
-    internal static std.en* constructAllocator(std.en* @t, std.en* @A_0)
+    internal static std.char_allocator* constructAllocator(std.char_allocator* @t, std.char_allocator* @A_0)
     {
         return @t;
     }
 
-    internal static std.fi* vectorAllocator(std.cv* @t)
+    internal static std.uint_allocator* vectorAllocator(std.uint_vector* @t)
     {
-        return (std.fi*)@t;
+        return (std.uint_allocator*)@t;
     }
 
     /// <summary>
@@ -563,52 +563,52 @@ internal unsafe partial class Module1
         return @_Right;
     }
 
-    internal static std.fa* asWideAllocator(std.eq* @t)
+    internal static std.wchar_allocator* asWideAllocator(std.wstring_pair* @t)
     {
-        return (std.fa*)@t;
+        return (std.wchar_allocator*)@t;
     }
 
-    internal static std.fa* asWideAllocatorUnchecked(std.cl* @t)
+    internal static std.wchar_allocator* asWideAllocatorUnchecked(std.wstring* @t)
     {
-        return (std.fa*)@t;
+        return (std.wchar_allocator*)@t;
     }
 
-    internal static void swapStorage(std.cl* @t, std.cl* @_Right)
-    {
-    }
-
-    internal static void releaseBuffer(std.eu._Bxty* @t)
+    internal static void swapStorage(std.wstring* @t, std.wstring* @_Right)
     {
     }
 
-    internal static void tidyFacet(std.eu* @t)
+    internal static void releaseBuffer(std.wstring_val._Bxty* @t)
     {
     }
 
-    internal static std.fa* rebindAllocator(std.fa* @t, std.fa* @_Al)
+    internal static void tidyValue(std.wstring_val* @t)
+    {
+    }
+
+    internal static std.wchar_allocator* rebindAllocator(std.wchar_allocator* @t, std.wchar_allocator* @_Al)
     {
         return @t;
     }
 
-    internal static std.en* asNarrowAllocator(std.er* @t)
+    internal static std.char_allocator* asNarrowAllocator(std.string_pair* @t)
     {
-        return (std.en*)@t;
+        return (std.char_allocator*)@t;
     }
 
-    internal static std.en* asNarrowAllocatorUnchecked(std.er* @t)
+    internal static std.char_allocator* asNarrowAllocatorUnchecked(std.string_pair* @t)
     {
-        return (std.en*)@t;
+        return (std.char_allocator*)@t;
     }
 
-    internal static void swapStorage(std.ck* @t, std.ck* @_Right)
-    {
-    }
-
-    internal static void releaseBuffer(std.ev._Bxty* @t)
+    internal static void swapStorage(std.@string* @t, std.@string* @_Right)
     {
     }
 
-    internal static void tidyFacet(std.ev* @t)
+    internal static void releaseBuffer(std.string_val._Bxty* @t)
+    {
+    }
+
+    internal static void tidyValue(std.string_val* @t)
     {
     }
 
@@ -629,19 +629,19 @@ internal unsafe partial class Module1
     }
 
     [SpecialName]
-    internal static std.fa* constructAllocator(std.fa* @t, std.fa* @A_0)
+    internal static std.wchar_allocator* constructAllocator(std.wchar_allocator* @t, std.wchar_allocator* @A_0)
     {
         return @t;
     }
 
-    internal static std.fi* asUintAllocator(std.fo* @t)
+    internal static std.uint_allocator* asUintAllocator(std.uint_vector_pair* @t)
     {
-        return (std.fi*)@t;
+        return (std.uint_allocator*)@t;
     }
 
-    internal static std.fa* asWideAllocatorUnchecked(std.eq* @t)
+    internal static std.wchar_allocator* asWideAllocatorUnchecked(std.wstring_pair* @t)
     {
-        return (std.fa*)@t;
+        return (std.wchar_allocator*)@t;
     }
 
     internal static void verifyRange(sbyte** @_First, sbyte** @_Last)
@@ -674,7 +674,7 @@ internal unsafe partial class Module1
         return @_Right;
     }
 
-    internal static std.fa* passAllocator(std.fa* @_Arg)
+    internal static std.wchar_allocator* passAllocator(std.wchar_allocator* @_Arg)
     {
         return @_Arg;
     }
@@ -684,25 +684,25 @@ internal unsafe partial class Module1
         return @_Len;
     }
 
-    internal static std.ck* passString(std.ck* @_Val)
+    internal static std.@string* passString(std.@string* @_Val)
     {
         return @_Val;
     }
 
-    internal static void swapAllocators(std.en* @_Left, std.en* @_Right)
+    internal static void swapAllocators(std.char_allocator* @_Left, std.char_allocator* @_Right)
     {
     }
 
-    internal static std.en* passAllocator(std.en* @_Arg)
+    internal static std.char_allocator* passAllocator(std.char_allocator* @_Arg)
     {
         return @_Arg;
     }
 
-    internal static void destroyRange(uint* @_First, uint* @_Last, std.fi* @_Al)
+    internal static void destroyRange(uint* @_First, uint* @_Last, std.uint_allocator* @_Al)
     {
     }
 
-    internal static std.eu* passFacet(std.eu* @_Val)
+    internal static std.wstring_val* passValue(std.wstring_val* @_Val)
     {
         return @_Val;
     }
@@ -717,7 +717,7 @@ internal unsafe partial class Module1
         return @_Ptr;
     }
 
-    internal static std.ev* passFacet(std.ev* @_Val)
+    internal static std.string_val* passValue(std.string_val* @_Val)
     {
         return @_Val;
     }
@@ -740,7 +740,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static std.fi* passAllocator(std.fi* @t)
+    internal static std.uint_allocator* passAllocator(std.uint_allocator* @t)
     {
         return @t;
     }
@@ -749,27 +749,27 @@ internal unsafe partial class Module1
     /// For two-byte chars, the limit is one less than the largest count whose byte size fits. The
     /// narrow string below allows the full 2^63 − 1.
     /// </summary>
-    internal static ulong maxSize(std.cl* @t)
+    internal static ulong maxSize(std.wstring* @t)
     {
         return 9223372036854775806ul;
     }
 
-    internal static std.fa* constructAllocator(std.fa* @t)
+    internal static std.wchar_allocator* constructAllocator(std.wchar_allocator* @t)
     {
         return @t;
     }
 
-    internal static ulong maxSize(std.ck* @t)
+    internal static ulong maxSize(std.@string* @t)
     {
         return 9223372036854775807ul;
     }
 
-    internal static ulong maxSize(std.fa* @A_0)
+    internal static ulong maxSize(std.wchar_allocator* @A_0)
     {
         return 9223372036854775807ul;
     }
 
-    internal static ulong maxSize(std.en* @A_0)
+    internal static ulong maxSize(std.char_allocator* @A_0)
     {
         return ulong.MaxValue;
     }
@@ -793,7 +793,7 @@ internal unsafe partial class Module1
         return *@_Val;
     }
 
-    internal static std.fa* forwardAllocator(std.fa* @_Arg)
+    internal static std.wchar_allocator* forwardAllocator(std.wchar_allocator* @_Arg)
     {
         return @_Arg;
     }
@@ -803,7 +803,7 @@ internal unsafe partial class Module1
     /// is then restored. For example, a capacity of 15 allocates 16 chars but leaves the caller
     /// seeing 15.
     /// </summary>
-    internal static char* allocateWithTerminator(std.fa* @_Al, ulong* @_Capacity)
+    internal static char* allocateWithTerminator(std.wchar_allocator* @_Al, ulong* @_Capacity)
     {
         *(long*)@_Capacity = *(long*)@_Capacity + 1L;
         ulong @t = *@_Capacity;
@@ -817,7 +817,7 @@ internal unsafe partial class Module1
         *(long*)@_Obj = *(long*)@t;
     }
 
-    internal static std.en* forwardAllocator(std.en* @_Arg)
+    internal static std.char_allocator* forwardAllocator(std.char_allocator* @_Arg)
     {
         return @_Arg;
     }
@@ -826,7 +826,7 @@ internal unsafe partial class Module1
     /// This is the narrow version of the terminator reservation: a capacity of 31 allocates 32
     /// bytes and stays 31.
     /// </summary>
-    internal static sbyte* allocateWithTerminator(std.en* @_Al, ulong* @_Capacity)
+    internal static sbyte* allocateWithTerminator(std.char_allocator* @_Al, ulong* @_Capacity)
     {
         *(long*)@_Capacity = *(long*)@_Capacity + 1L;
         ulong @t = *@_Capacity;
@@ -863,16 +863,16 @@ internal unsafe partial class Module1
     /// <summary>
     /// A zero first slot means nothing is held, so nothing is released.
     /// </summary>
-    internal static void releaseIfSet(std.gj* @t)
+    internal static void releaseIfSet(std.holder* @t)
     {
         ulong @x = *(ulong*)@t;
         if (@x != 0)
         {
-            apn(@x);
+            release(@x);
         }
     }
 
-    internal static void orphanRange(std.cv* @t, uint* @A_0, uint* @A_1)
+    internal static void orphanRange(std.uint_vector* @t, uint* @A_0, uint* @A_1)
     {
     }
 
@@ -880,27 +880,27 @@ internal unsafe partial class Module1
     /// This limit matches the four-byte element limit checked in allocate, so max size and
     /// allocation agree.
     /// </summary>
-    internal static ulong maxSize(std.cv* @t)
+    internal static ulong maxSize(std.uint_vector* @t)
     {
         return 4611686018427387903ul;
     }
 
-    internal static std.fi* vectorAllocatorUnchecked(std.cv* @t)
+    internal static std.uint_allocator* vectorAllocatorUnchecked(std.uint_vector* @t)
     {
-        return (std.fi*)@t;
+        return (std.uint_allocator*)@t;
     }
 
-    internal static ulong maxSize(std.fi* @A_0)
+    internal static ulong maxSize(std.uint_allocator* @A_0)
     {
         return 4611686018427387903ul;
     }
 
-    internal static std.fi* asUintAllocatorUnchecked(std.fo* @t)
+    internal static std.uint_allocator* asUintAllocatorUnchecked(std.uint_vector_pair* @t)
     {
-        return (std.fi*)@t;
+        return (std.uint_allocator*)@t;
     }
 
-    internal static std.en* moveAllocator(std.en* @_Arg)
+    internal static std.char_allocator* moveAllocator(std.char_allocator* @_Arg)
     {
         return @_Arg;
     }
@@ -910,7 +910,7 @@ internal unsafe partial class Module1
         *(int*)@_Obj = *(int*)@t;
     }
 
-    internal static uint* allocate(std.fi* @_Al, ulong* @_Count)
+    internal static uint* allocate(std.uint_allocator* @_Al, ulong* @_Count)
     {
         return allocate(@_Al, *@_Count);
     }
@@ -920,7 +920,7 @@ internal unsafe partial class Module1
         return @_Ptr;
     }
 
-    internal static void constructValue(std.fi* @__unnamed000, uint* @_Ptr, uint* @t)
+    internal static void constructValue(std.uint_allocator* @__unnamed000, uint* @_Ptr, uint* @t)
     {
         *(int*)@_Ptr = *(int*)@t;
     }
@@ -930,7 +930,7 @@ internal unsafe partial class Module1
         return *@_It;
     }
 
-    internal static char* allocate(std.fa* @_Al, ulong* @_Count)
+    internal static char* allocate(std.wchar_allocator* @_Al, ulong* @_Count)
     {
         return allocate(@_Al, *@_Count);
     }
@@ -940,7 +940,7 @@ internal unsafe partial class Module1
         return @_Arg;
     }
 
-    internal static sbyte* allocate(std.en* @_Al, ulong* @_Count)
+    internal static sbyte* allocate(std.char_allocator* @_Al, ulong* @_Count)
     {
         return allocate(@_Al, *@_Count);
     }
@@ -950,15 +950,15 @@ internal unsafe partial class Module1
         return @_Arg;
     }
 
-    internal static void destroyGuard(std.gl* @t)
+    internal static void destroyGuard(std.guard* @t)
     {
     }
 
-    internal static uint* allocate(std.fi* @t, ulong @_Count)
+    internal static uint* allocate(std.uint_allocator* @t, ulong @_Count)
     {
         if (@_Count > 4611686018427387903ul)
         {
-            alg();
+            throwBadArrayNewLength();
         }
         ulong @x = @_Count * 4ul;
         void* @y;
@@ -968,7 +968,7 @@ internal unsafe partial class Module1
         }
         else if (@x >= 4096)
         {
-            @y = avd(@x);
+            @y = allocateLargeBlock(@x);
         }
         else
         {
@@ -981,11 +981,11 @@ internal unsafe partial class Module1
     /// For two-byte chars, the largest count whose doubled size fits in a ulong is 2^63 − 1. Sizes
     /// of 4096 bytes and up, for example 2048 chars, go through the large-block path.
     /// </summary>
-    internal static char* allocate(std.fa* @t, ulong @_Count)
+    internal static char* allocate(std.wchar_allocator* @t, ulong @_Count)
     {
         if (@_Count > 9223372036854775807ul)
         {
-            alg();
+            throwBadArrayNewLength();
         }
         ulong @x = @_Count * 2ul;
         void* @y;
@@ -995,7 +995,7 @@ internal unsafe partial class Module1
         }
         else if (@x >= 4096)
         {
-            @y = avd(@x);
+            @y = allocateLargeBlock(@x);
         }
         else
         {
@@ -1008,7 +1008,7 @@ internal unsafe partial class Module1
     /// Byte counts need no overflow check because the size equals the count. A count of 0 returns
     /// null rather than a zero-length block.
     /// </summary>
-    internal static sbyte* allocate(std.en* @t, ulong @_Count)
+    internal static sbyte* allocate(std.char_allocator* @t, ulong @_Count)
     {
         void* @x;
         if (@_Count == 0)
@@ -1017,7 +1017,7 @@ internal unsafe partial class Module1
         }
         else if (@_Count >= 4096)
         {
-            @x = avd(@_Count);
+            @x = allocateLargeBlock(@_Count);
         }
         else
         {
@@ -1048,7 +1048,7 @@ internal unsafe partial class Module1
     {
         if (@_Count > 4611686018427387903ul)
         {
-            alg();
+            throwBadArrayNewLength();
         }
         return @_Count * 4ul;
     }
@@ -1061,7 +1061,7 @@ internal unsafe partial class Module1
         }
         if (@_Bytes >= 4096)
         {
-            return avd(@_Bytes);
+            return allocateLargeBlock(@_Bytes);
         }
         return @new(@_Bytes);
     }
@@ -1070,7 +1070,7 @@ internal unsafe partial class Module1
     {
         if (@_Count > 9223372036854775807ul)
         {
-            alg();
+            throwBadArrayNewLength();
         }
         return @_Count * 2ul;
     }
@@ -1090,12 +1090,12 @@ internal unsafe partial class Module1
         return @_Arg;
     }
 
-    internal static void constructElement(std.fi* @__unnamed000, uint* @_Ptr, uint* @t)
+    internal static void constructElement(std.uint_allocator* @__unnamed000, uint* @_Ptr, uint* @t)
     {
         *(int*)@_Ptr = *(int*)@t;
     }
 
-    internal static void* @new(ulong @__unnamed000, void* @_Where, c.__clr_placement_new_t @__unnamed002)
+    internal static void* @new(ulong @__unnamed000, void* @_Where, CppImplementationDetails.__clr_placement_new_t @__unnamed002)
     {
         return @_Where;
     }
@@ -1215,19 +1215,19 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_isSupportedFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        return amw(nativewebviewns.NativeWebViewInterface.controller.isSupported());
+        return newBoolObject(nativewebviewns.NativeWebViewInterface.controller.isSupported());
     }
 
     internal static void* nativewebview_versionFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        return anb(nativewebviewns.NativeWebViewInterface.controller.version());
+        return newStringObject(nativewebviewns.NativeWebViewInterface.controller.version());
     }
 
     internal static void* nativewebview_webView_disposeFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
         // The first argument identifies the web view. argc is not checked, so callers must always
         // pass it.
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         nativewebviewns.NativeWebViewInterface.controller.disposeWebView(@id);
         // Null is returned to the host because these calls have no result value.
         return null;
@@ -1235,7 +1235,7 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_webView_get_visibleFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         bool @visible = false;
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         // An unknown id is not an error. The result is false here, and in the other web view
@@ -1244,12 +1244,12 @@ internal unsafe partial class Module1
         {
             @visible = @webview.getVisible();
         }
-        return amw(@visible);
+        return newBoolObject(@visible);
     }
 
     internal static void* nativewebview_webView_historyBackFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         if (@webview != null)
         {
@@ -1260,7 +1260,7 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_webView_historyForwardFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         if (@webview != null)
         {
@@ -1271,7 +1271,7 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_webView_stopFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         if (@webview != null)
         {
@@ -1282,7 +1282,7 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_webView_reloadFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         if (@webview != null)
         {
@@ -1293,7 +1293,7 @@ internal unsafe partial class Module1
 
     internal static void* nativewebview_webView_drawViewPortToBitmapDataFunction(void* ctx, void* funcData, uint @argc, void** @argv)
     {
-        var @id = ang(@argv[0]);
+        var @id = asId(@argv[0]);
         var @webview = nativewebviewns.NativeWebViewInterface.controller.getWebView(@id);
         if (@webview != null)
         {
@@ -1340,22 +1340,22 @@ internal unsafe partial class Module1
 
     internal static void throwNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
-        throw new b.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void throwModuleLoadException(string errorMessage)
     {
-        throw new b.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void throwModuleLoadException(string errorMessage, Exception innerException)
     {
-        throw new b.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void registerUninitializer(EventHandler handler)
     {
-        b.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1388,13 +1388,13 @@ internal unsafe partial class Module1
         // Initialization is needed if either of two conditions holds, each paired with its own
         // not-yet-done flag. The second also requires the native startup state to still be
         // uninitialized.
-        return (avx() && !ahg) || (avy() && !ahm && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
+        return (hasPerProcessInitializers() && !initializedPerProcess) || (hasNativeInitializers() && !initializedNative && __scrt_current_native_startup_state == __scrt_native_startup_state.uninitialized);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool getInitializedState()
     {
-        return ahe;
+        return moduleInitialized;
     }
 
     internal static void resetDomainInitialized()
@@ -1414,36 +1414,36 @@ internal unsafe partial class Module1
 
     internal static void resetProcessProgress()
     {
-        processProgress = b.Progress.NotStarted;
+        processProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void resetNativeProgress()
     {
-        nativeProgress = b.Progress.NotStarted;
+        nativeProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void resetDomainProgress()
     {
-        domainProgress = b.Progress.NotStarted;
+        domainProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     internal static void resetVtableProgress()
     {
-        vtableProgress = b.Progress.NotStarted;
+        vtableProgress = CrtImplementationDetails.Progress.NotStarted;
     }
 
     [SecuritySafeCritical]
-    internal static void initializeDefaultDomain(b.LanguageSupport* @t)
+    internal static void initializeDefaultDomain(CrtImplementationDetails.LanguageSupport* @t)
     {
-        setMessage((ju*)@t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        awb();
+        setMessage((gcroot*)@t, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        initializeDefaultDomainCore();
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void initializeUninitializer(b.LanguageSupport* @t)
+    internal static void initializeUninitializer(CrtImplementationDetails.LanguageSupport* @t)
     {
-        setMessage((ju*)@t, "The C++ module failed to load during registration for the unload events.\n");
+        setMessage((gcroot*)@t, "The C++ module failed to load during registration for the unload events.\n");
         // The unload handler is registered through the module uninitializer, so onDomainUnload
         // runs when the domain unloads.
         registerUninitializer(new EventHandler(onDomainUnload));
@@ -1459,17 +1459,17 @@ internal unsafe partial class Module1
     internal static int exitCallback(void* cookie)
     {
         // The managed exit callbacks run before the flags are cleared. _cexit and the reset to
-        // uninitialized happen only when ahj was set, and ahj is cleared right after so a second
-        // call does not repeat them.
+        // uninitialized happen only when startedNativeRuntime was set, and it is cleared right after
+        // so a second call does not repeat them.
         _exit_callback();
-        ahg = false;
-        if (ahj)
+        initializedPerProcess = false;
+        if (startedNativeRuntime)
         {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.uninitialized;
-            ahj = false;
+            startedNativeRuntime = false;
         }
-        ahm = false;
+        initializedNative = false;
         return 0;
     }
 
@@ -1485,11 +1485,11 @@ internal unsafe partial class Module1
         {
             // The shared counter is decremented before the exit callbacks run. Only the caller
             // that brings it to zero runs the final step after the callbacks.
-            bool @myComplexVariable = Interlocked.Decrement(ref ahh) == 0;
+            bool @myComplexVariable = Interlocked.Decrement(ref domainCount) == 0;
             runAppExitCallbacks();
             if (@myComplexVariable)
             {
-                aws();
+                cleanupLastDomain();
             }
         }
     }
@@ -1497,17 +1497,17 @@ internal unsafe partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void cleanupOnFailure(b.LanguageSupport* @t, Exception? innerException)
+    internal static void cleanupOnFailure(CrtImplementationDetails.LanguageSupport* @t, Exception? innerException)
     {
         try
         {
             // This mirrors onDomainUnload. It undoes the increment made in initializeModule, runs
             // the exit callbacks, and runs the final step only when the counter reaches zero.
-            bool @myVariable = Interlocked.Decrement(ref ahh) == 0;
+            bool @myVariable = Interlocked.Decrement(ref domainCount) == 0;
             runAppExitCallbacks();
             if (@myVariable)
             {
-                aws();
+                cleanupLastDomain();
             }
         }
         catch(Exception @myException3)
@@ -1521,22 +1521,22 @@ internal unsafe partial class Module1
     }
 
     [SecurityCritical]
-    internal static b.LanguageSupport* constructLanguageSupport(b.LanguageSupport* @t)
+    internal static CrtImplementationDetails.LanguageSupport* constructLanguageSupport(CrtImplementationDetails.LanguageSupport* @t)
     {
-        allocHandle((ju*)@t);
+        allocHandle((gcroot*)@t);
         return @t;
     }
 
     [SecurityCritical]
-    internal static void destroyLanguageSupport(b.LanguageSupport* @t)
+    internal static void destroyLanguageSupport(CrtImplementationDetails.LanguageSupport* @t)
     {
-        freeHandle((ju*)@t);
+        freeHandle((gcroot*)@t);
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static void initializeModule(b.LanguageSupport* @t)
+    internal static void initializeModule(CrtImplementationDetails.LanguageSupport* @t)
     {
         bool @myVariable = false;
         RuntimeHelpers.PrepareConstrainedRegions();
@@ -1544,7 +1544,7 @@ internal unsafe partial class Module1
         {
             // The message is set before each stage, so a failure reports the stage that was
             // running when it failed.
-            setMessage((ju*)@t, "The C++ module failed to load.\n");
+            setMessage((gcroot*)@t, "The C++ module failed to load.\n");
             // The empty try with work in the finally is the constrained-region pattern. Finally
             // blocks are not interrupted by a thread abort, so the increment and the flag are set
             // together or not at all.
@@ -1554,13 +1554,13 @@ internal unsafe partial class Module1
             }
             finally
             {
-                Interlocked.Increment(ref ahh);
+                Interlocked.Increment(ref domainCount);
                 // The flag records that the counter was incremented. Cleanup below undoes the
                 // increment only when this is true, which keeps the counter balanced when a
                 // failure happens before the increment.
                 @myVariable = true;
             }
-            awp(@t);
+            runInitializationStages(@t);
         }
         catch(Exception @myException4)
         {
@@ -1571,7 +1571,7 @@ internal unsafe partial class Module1
             // Cleanup runs first, then the original exception is rethrown wrapped in a module-load
             // exception that carries the stage message. If cleanup itself throws, the nested
             // exception replaces this one.
-            throwModuleLoadException(getMessage((ju*)@t), @myException4);
+            throwModuleLoadException(getMessage((gcroot*)@t), @myException4);
         }
         catch
         {
@@ -1579,12 +1579,12 @@ internal unsafe partial class Module1
             {
                 cleanupOnFailure(@t, null);
             }
-            throwModuleLoadException(getMessage((ju*)@t), null!);
+            throwModuleLoadException(getMessage((gcroot*)@t), null!);
         }
     }
 
     [SecuritySafeCritical]
-    internal static string getMessage(ju* @t)
+    internal static string getMessage(gcroot* @t)
     {
         // The first pointer-sized slot of the structure holds a GCHandle converted to a pointer.
         // The message string is that handle's target.
@@ -1595,7 +1595,7 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static ju* setMessage(ju* @x, string @t)
+    internal static gcroot* setMessage(gcroot* @x, string @t)
     {
         var @myPtrToIntPtr = new IntPtr(*(void**)@x);
         var @myVariable = GCHandle.FromIntPtr(@myPtrToIntPtr);
@@ -1605,7 +1605,7 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void freeHandle(ju* @t)
+    internal static void freeHandle(gcroot* @t)
     {
         var @myPtrToIntPtr = new IntPtr(*(void**)@t);
         var @myVariable = GCHandle.FromIntPtr(@myPtrToIntPtr);
@@ -1617,7 +1617,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static ju* allocHandle(ju* @t)
+    internal static gcroot* allocHandle(gcroot* @t)
     {
         // The handle is allocated with a null target. setMessage fills it in later, and freeHandle
         // must release it, or the handle leaks.
@@ -1645,7 +1645,7 @@ internal unsafe partial class Module1
     internal static void setLockObject(object? @value)
     {
         lockHandle = null;
-        axe(@value);
+        allocLockHandle(@value);
     }
 
     [SecurityCritical]
@@ -1653,7 +1653,7 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool isLockCreated()
     {
-        return axf() != null;
+        return getLockObject() != null;
     }
 
     [SecurityCritical]
@@ -1679,7 +1679,7 @@ internal unsafe partial class Module1
         lockRefCount = lockRefCount + -1;
         if (lockRefCount == 0)
         {
-            axg();
+            freeLockHandle();
         }
     }
 
@@ -1687,14 +1687,14 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static void enterLock()
     {
-        Monitor.Enter(axf());
+        Monitor.Enter(getLockObject());
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void exitLock()
     {
-        Monitor.Exit(axf());
+        Monitor.Exit(getLockObject());
     }
 
     [SecurityCritical]
@@ -1761,9 +1761,9 @@ internal unsafe partial class Module1
             // The stored list address is encoded with EncodePointer, so every reader must call
             // DecodePointer before dereferencing it. The end pointer is copied from the same
             // encoded value, so the list starts empty.
-            ajg = (delegate*<void>*)EncodePointer(@baseAddress.ToPointer());
-            ajk = ajg;
-            ajh = 32;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer(@baseAddress.ToPointer());
+            __onexitend_m = __onexitbegin_m;
+            __exit_list_size = 32;
             result = 1;
         }
         return result;
@@ -1792,7 +1792,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static ModuleHandle getModuleHandle()
     {
-        return typeof(b.ThisModule).Module.ModuleHandle;
+        return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
     }
 
     [SecurityCritical]

@@ -7,14 +7,14 @@ using System.Runtime.InteropServices;
 
 internal unsafe partial class Module1
 {
-    internal static bool ahe;
-    internal static bool ahg;
-    internal static int ahh;
-    internal static bool ahj;
-    internal static bool ahm;
-    internal static delegate*<void>* ajg;
-    internal static ulong ajh;
-    internal static delegate*<void>* ajk;
+    internal static bool moduleInitialized;
+    internal static bool initializedPerProcess;
+    internal static int domainCount;
+    internal static bool startedNativeRuntime;
+    internal static bool initializedNative;
+    internal static delegate*<void>* __onexitbegin_m;
+    internal static ulong __exit_list_size;
+    internal static delegate*<void>* __onexitend_m;
     // No DllMain call is under way, as when the CRT's DllMain is not running.
     internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
@@ -22,7 +22,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// A requested size past the largest allocation: C++ throws bad_array_new_length.
     /// </summary>
-    internal static void alg()
+    internal static void throwBadArrayNewLength()
     {
         throw new OverflowException("bad array new length");
     }
@@ -30,59 +30,59 @@ internal unsafe partial class Module1
     /// <summary>
     /// The large-block allocation, for 4096 bytes and up.
     /// </summary>
-    internal static void* avd(ulong @_Bytes)
+    internal static void* allocateLargeBlock(ulong @_Bytes)
     {
         return Marshal.AllocHGlobal(new IntPtr((long)@_Bytes)).ToPointer();
     }
 
-    internal static void apn(std.ck* @t)
+    internal static void release(std.@string* @t)
     {
     }
 
-    internal static void apn(ulong @t)
+    internal static void release(ulong @t)
     {
     }
 
-    internal static void apt(std.ck* @t, std.ck* @_Right)
+    internal static void copyString(std.@string* @t, std.@string* @_Right)
     {
     }
 
-    internal static char* apl(std.eu* @t)
+    internal static char* bufferPointer(std.wstring_val* @t)
     {
         return (char*)@t;
     }
 
-    internal static sbyte* apw(std.ev* @t)
+    internal static sbyte* bufferPointer(std.string_val* @t)
     {
         return (sbyte*)@t;
     }
 
-    internal static void apg(std.cl* @t, char @_Ch)
+    internal static void constructFill(std.wstring* @t, char @_Ch)
     {
     }
 
-    internal static void apc(std.cv* @t)
+    internal static void tidy(std.uint_vector* @t)
     {
     }
 
-    internal static int arc(std.ct* @t, _Mbstatet* @_State, sbyte* @_First1, sbyte* @_Last1, ulong @_Count)
+    internal static int countConvertible(std.codecvt_utf8* @t, _Mbstatet* @_State, sbyte* @_First1, sbyte* @_Last1, ulong @_Count)
     {
         return (int)Math.Min((ulong)(@_Last1 - @_First1), @_Count);
     }
 
-    internal static void arf(std.cv* @t, uint* @_Val)
+    internal static void appendElement(std.uint_vector* @t, uint* @_Val)
     {
     }
 
-    internal static void awb()
+    internal static void initializeDefaultDomainCore()
     {
     }
 
-    internal static void awp(b.LanguageSupport* @t)
+    internal static void runInitializationStages(CrtImplementationDetails.LanguageSupport* @t)
     {
     }
 
-    internal static void aws()
+    internal static void cleanupLastDomain()
     {
     }
 
@@ -90,17 +90,17 @@ internal unsafe partial class Module1
     /// The lock object lives in a GCHandle whose pointer is kept in lockHandle, where
     /// getLockHandle reads it.
     /// </summary>
-    internal static void axe(object? @value)
+    internal static void allocLockHandle(object? @value)
     {
         lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(@value)).ToPointer();
     }
 
-    internal static object? axf()
+    internal static object? getLockObject()
     {
         return lockHandle == null ? null : GCHandle.FromIntPtr(new IntPtr(lockHandle)).Target;
     }
 
-    internal static void axg()
+    internal static void freeLockHandle()
     {
         GCHandle.FromIntPtr(new IntPtr(lockHandle)).Free();
         lockHandle = null;
@@ -109,12 +109,12 @@ internal unsafe partial class Module1
     /// <summary>
     /// This module has no managed or native C++ initializers to run.
     /// </summary>
-    internal static bool avx()
+    internal static bool hasPerProcessInitializers()
     {
         return false;
     }
 
-    internal static bool avy()
+    internal static bool hasNativeInitializers()
     {
         return false;
     }
@@ -151,7 +151,7 @@ public struct _EXCEPTION_POINTERS
 {
 }
 
-internal unsafe struct ju
+internal unsafe struct gcroot
 {
     internal void* @handle;
 }
@@ -180,22 +180,22 @@ namespace std
     internal struct _Iterator_base12 { }
     internal struct _Locinfo { }
     internal struct exception_ptr { }
-    internal struct ck { }
-    internal struct cl { }
-    internal struct co { }
-    internal struct ct { }
-    internal struct cv { }
-    internal struct eh { }
-    internal struct en { }
-    internal struct eq { }
-    internal struct er { }
-    internal struct eu { internal struct _Bxty { } }
-    internal struct ev { internal struct _Bxty { } }
-    internal struct fa { }
-    internal struct fi { }
-    internal struct fo { }
-    internal struct gj { }
-    internal struct gl { }
+    internal struct @string { }
+    internal struct wstring { }
+    internal struct codecvt { }
+    internal struct codecvt_utf8 { }
+    internal struct uint_vector { }
+    internal struct exception { }
+    internal struct char_allocator { }
+    internal struct wstring_pair { }
+    internal struct string_pair { }
+    internal struct wstring_val { internal struct _Bxty { } }
+    internal struct string_val { internal struct _Bxty { } }
+    internal struct wchar_allocator { }
+    internal struct uint_allocator { }
+    internal struct uint_vector_pair { }
+    internal struct holder { }
+    internal struct guard { }
 
     internal struct locale
     {
@@ -205,7 +205,7 @@ namespace std
     }
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
     internal enum Progress
     {
@@ -216,12 +216,14 @@ namespace b
 
     internal struct LanguageSupport
     {
-        internal ju @message;
+        internal gcroot @message;
     }
 
     internal class ThisModule
     {
     }
+
+    internal struct __clr_placement_new_t { }
 
     internal class ModuleLoadException : Exception
     {
@@ -258,12 +260,7 @@ namespace b
     }
 }
 
-namespace c
-{
-    internal struct __clr_placement_new_t { }
-}
-
-namespace e
+namespace CppImplementationDetails
 {
     internal struct __clr_placement_new_t { }
 }
