@@ -360,7 +360,7 @@ internal unsafe partial class Module1
 
     internal static void destroyExceptionPtr(std.exception_ptr* @t)
     {
-        __ExceptionPtrDestroy((void*)@t);
+        __ExceptionPtrDestroy(@t);
     }
 
     internal static void* allocateBytes(ulong @_Bytes)
@@ -625,7 +625,7 @@ internal unsafe partial class Module1
 
     internal static void copyChar(char* @_Left, char* @_Right)
     {
-        *(ushort*)@_Left = *(ushort*)@_Right;
+        *@_Left = *@_Right;
     }
 
     [SpecialName]
@@ -761,12 +761,12 @@ internal unsafe partial class Module1
 
     internal static ulong maxSize(std.@string* @t)
     {
-        return 9223372036854775807ul;
+        return long.MaxValue;
     }
 
     internal static ulong maxSize(std.wchar_allocator* @A_0)
     {
-        return 9223372036854775807ul;
+        return long.MaxValue;
     }
 
     internal static ulong maxSize(std.char_allocator* @A_0)
@@ -805,10 +805,9 @@ internal unsafe partial class Module1
     /// </summary>
     internal static char* allocateWithTerminator(std.wchar_allocator* @_Al, ulong* @_Capacity)
     {
-        *(long*)@_Capacity = *(long*)@_Capacity + 1L;
-        ulong @t = *@_Capacity;
-        char* result = allocate(@_Al, @t);
-        *(long*)@_Capacity = *(long*)@_Capacity + -1L;
+        (*@_Capacity)++;
+        char* result = allocate(@_Al, *@_Capacity);
+        (*@_Capacity)--;
         return result;
     }
 
@@ -828,10 +827,9 @@ internal unsafe partial class Module1
     /// </summary>
     internal static sbyte* allocateWithTerminator(std.char_allocator* @_Al, ulong* @_Capacity)
     {
-        *(long*)@_Capacity = *(long*)@_Capacity + 1L;
-        ulong @t = *@_Capacity;
-        sbyte* result = allocate(@_Al, @t);
-        *(long*)@_Capacity = *(long*)@_Capacity + -1L;
+        (*@_Capacity)++;
+        sbyte* result = allocate(@_Al, *@_Capacity);
+        (*@_Capacity)--;
         return result;
     }
 
@@ -865,10 +863,10 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void releaseIfSet(std.holder* @t)
     {
-        ulong @x = *(ulong*)@t;
-        if (@x != 0)
+        ulong @held = *(ulong*)@t;
+        if (@held != 0)
         {
-            release(@x);
+            release(@held);
         }
     }
 
@@ -907,7 +905,7 @@ internal unsafe partial class Module1
 
     internal static void assignValue(uint* @_Obj, uint* @t)
     {
-        *(int*)@_Obj = *(int*)@t;
+        *@_Obj = *@t;
     }
 
     internal static uint* allocate(std.uint_allocator* @_Al, ulong* @_Count)
@@ -922,7 +920,7 @@ internal unsafe partial class Module1
 
     internal static void constructValue(std.uint_allocator* @__unnamed000, uint* @_Ptr, uint* @t)
     {
-        *(int*)@_Ptr = *(int*)@t;
+        *@_Ptr = *@t;
     }
 
     internal static uint* unwrap(uint** @_It)
@@ -960,21 +958,21 @@ internal unsafe partial class Module1
         {
             throwBadArrayNewLength();
         }
-        ulong @x = @_Count * 4ul;
-        void* @y;
-        if (@x == 0)
+        ulong @bytes = @_Count * 4ul;
+        void* @block;
+        if (@bytes == 0)
         {
-            @y = null;
+            @block = null;
         }
-        else if (@x >= 4096)
+        else if (@bytes >= 4096)
         {
-            @y = allocateLargeBlock(@x);
+            @block = allocateLargeBlock(@bytes);
         }
         else
         {
-            @y = @new(@x);
+            @block = @new(@bytes);
         }
-        return (uint*)@y;
+        return (uint*)@block;
     }
 
     /// <summary>
@@ -983,25 +981,25 @@ internal unsafe partial class Module1
     /// </summary>
     internal static char* allocate(std.wchar_allocator* @t, ulong @_Count)
     {
-        if (@_Count > 9223372036854775807ul)
+        if (@_Count > long.MaxValue)
         {
             throwBadArrayNewLength();
         }
-        ulong @x = @_Count * 2ul;
-        void* @y;
-        if (@x == 0)
+        ulong @bytes = @_Count * 2ul;
+        void* @block;
+        if (@bytes == 0)
         {
-            @y = null;
+            @block = null;
         }
-        else if (@x >= 4096)
+        else if (@bytes >= 4096)
         {
-            @y = allocateLargeBlock(@x);
+            @block = allocateLargeBlock(@bytes);
         }
         else
         {
-            @y = @new(@x);
+            @block = @new(@bytes);
         }
-        return (char*)@y;
+        return (char*)@block;
     }
 
     /// <summary>
@@ -1010,20 +1008,20 @@ internal unsafe partial class Module1
     /// </summary>
     internal static sbyte* allocate(std.char_allocator* @t, ulong @_Count)
     {
-        void* @x;
+        void* @block;
         if (@_Count == 0)
         {
-            @x = null;
+            @block = null;
         }
         else if (@_Count >= 4096)
         {
-            @x = allocateLargeBlock(@_Count);
+            @block = allocateLargeBlock(@_Count);
         }
         else
         {
-            @x = @new(@_Count);
+            @block = @new(@_Count);
         }
-        return (sbyte*)@x;
+        return (sbyte*)@block;
     }
 
     internal static uint* addressOf(uint* @_Val)
@@ -1068,7 +1066,7 @@ internal unsafe partial class Module1
 
     internal static ulong charByteCount(ulong @_Count)
     {
-        if (@_Count > 9223372036854775807ul)
+        if (@_Count > long.MaxValue)
         {
             throwBadArrayNewLength();
         }
@@ -1092,7 +1090,7 @@ internal unsafe partial class Module1
 
     internal static void constructElement(std.uint_allocator* @__unnamed000, uint* @_Ptr, uint* @t)
     {
-        *(int*)@_Ptr = *(int*)@t;
+        *@_Ptr = *@t;
     }
 
     internal static void* @new(ulong @__unnamed000, void* @_Where, CppImplementationDetails.__clr_placement_new_t @__unnamed002)
@@ -1105,22 +1103,22 @@ internal unsafe partial class Module1
         Console.WriteLine("GetAssembly({0},{1})", @baseDir, @dllName);
         // The platform folder is picked by process bitness, so a 64-bit process loads only the
         // Windows-x86-64 copy and a 32-bit process loads only the Windows-x86 copy.
-        var @complexValue = (Environment.Is64BitProcess ? "x86-64" : "x86");
+        var @platformFolder = Environment.Is64BitProcess ? "x86-64" : "x86";
         foreach (var @item in Directory.GetDirectories(@baseDir))
         {
             try
             {
                 // Each extension folder is probed at <dir>\META-INF\ANE\Windows-<arch>\<dll>. For
                 // example: ext\Foo.ane\META-INF\ANE\Windows-x86-64\Lib.dll.
-                var @myComplexVariable = @item + "\\META-INF\\ANE\\Windows-" + @complexValue + "\\" + @dllName;
-                if (!File.Exists(@myComplexVariable))
+                var @dllPath = @item + "\\META-INF\\ANE\\Windows-" + @platformFolder + "\\" + @dllName;
+                if (!File.Exists(@dllPath))
                 {
                     continue;
                 }
                 // The first subdirectory that contains the file is loaded and the search stops.
                 // Directory.GetDirectories does not promise an order, so duplicates in several
                 // extensions may resolve to either copy.
-                return Assembly.LoadFile(@myComplexVariable);
+                return Assembly.LoadFile(@dllPath);
             }
             catch(FileLoadException @e)
             {
@@ -1152,32 +1150,32 @@ internal unsafe partial class Module1
     {
         try
         {
-            var @myComplexVariable2 = Environment.GetCommandLineArgs();
-            bool @myComplexVariable3 = false;
-            string? @myVariable = null;
-            for (var @myIndex = 0; @myIndex < @myComplexVariable2.Length; @myIndex++)
+            var @commandLineArgs = Environment.GetCommandLineArgs();
+            bool @hasExtDir = false;
+            string? @extDir = null;
+            for (var @i = 0; @i < @commandLineArgs.Length; @i++)
             {
-                if (@myComplexVariable2[@myIndex].Equals("-extdir"))
+                if (@commandLineArgs[@i].Equals("-extdir"))
                 {
-                    @myComplexVariable3 = true;
+                    @hasExtDir = true;
                     // The value right after the -extdir switch is used as the extensions folder.
                     // Forward slashes are turned into backslashes so the path matches the
                     // backslash-joined paths built in GetAssembly.
-                    @myVariable = @myComplexVariable2[@myIndex + 1];
-                    @myVariable = @myVariable.Replace("/", "\\");
+                    @extDir = @commandLineArgs[@i + 1];
+                    @extDir = @extDir.Replace("/", "\\");
                     break;
                 }
             }
-            char[] @myNewVariable = new char[] { ',', unchecked((char)0x00000002) };
-            var @dllName = args.Name.Split(@myNewVariable)[0] + ".dll";
+            char[] @separators = new char[] { ',', '\u0002' };
+            var @dllName = args.Name.Split(@separators)[0] + ".dll";
             // An explicit -extdir takes precedence. Without it, the search falls back to
             // META-INF\AIR\extensions next to the running executable.
-            if (@myComplexVariable3)
+            if (@hasExtDir)
             {
-                return GetAssembly(Path.GetFullPath(@myVariable!), @dllName);
+                return GetAssembly(Path.GetFullPath(@extDir!), @dllName);
             }
-            var @myOtherVariable2 = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\META-INF\\AIR\\extensions";
-            return GetAssembly(@myOtherVariable2, @dllName);
+            var @extensionsDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule!.FileName) + "\\META-INF\\AIR\\extensions";
+            return GetAssembly(@extensionsDir, @dllName);
         }
         catch(Exception @e)
         {
@@ -1377,7 +1375,7 @@ internal unsafe partial class Module1
     {
         // Boxing a value and keeping it alive does nothing observable. The callback always returns
         // 0.
-        GC.KeepAlive((object)int.MaxValue);
+        GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -1485,9 +1483,9 @@ internal unsafe partial class Module1
         {
             // The shared counter is decremented before the exit callbacks run. Only the caller
             // that brings it to zero runs the final step after the callbacks.
-            bool @myComplexVariable = Interlocked.Decrement(ref domainCount) == 0;
+            bool @lastDomain = Interlocked.Decrement(ref domainCount) == 0;
             runAppExitCallbacks();
-            if (@myComplexVariable)
+            if (@lastDomain)
             {
                 cleanupLastDomain();
             }
@@ -1503,16 +1501,16 @@ internal unsafe partial class Module1
         {
             // This mirrors onDomainUnload. It undoes the increment made in initializeModule, runs
             // the exit callbacks, and runs the final step only when the counter reaches zero.
-            bool @myVariable = Interlocked.Decrement(ref domainCount) == 0;
+            bool @lastDomain = Interlocked.Decrement(ref domainCount) == 0;
             runAppExitCallbacks();
-            if (@myVariable)
+            if (@lastDomain)
             {
                 cleanupLastDomain();
             }
         }
-        catch(Exception @myException3)
+        catch(Exception @nestedException)
         {
-            throwNestedModuleLoadException(innerException!, @myException3);
+            throwNestedModuleLoadException(innerException!, @nestedException);
         }
         catch
         {
@@ -1538,7 +1536,7 @@ internal unsafe partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal static void initializeModule(CrtImplementationDetails.LanguageSupport* @t)
     {
-        bool @myVariable = false;
+        bool @incremented = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -1558,24 +1556,24 @@ internal unsafe partial class Module1
                 // The flag records that the counter was incremented. Cleanup below undoes the
                 // increment only when this is true, which keeps the counter balanced when a
                 // failure happens before the increment.
-                @myVariable = true;
+                @incremented = true;
             }
             runInitializationStages(@t);
         }
-        catch(Exception @myException4)
+        catch(Exception @exception)
         {
-            if (@myVariable)
+            if (@incremented)
             {
-                cleanupOnFailure(@t, @myException4);
+                cleanupOnFailure(@t, @exception);
             }
             // Cleanup runs first, then the original exception is rethrown wrapped in a module-load
             // exception that carries the stage message. If cleanup itself throws, the nested
             // exception replaces this one.
-            throwModuleLoadException(getMessage((gcroot*)@t), @myException4);
+            throwModuleLoadException(getMessage((gcroot*)@t), @exception);
         }
         catch
         {
-            if (@myVariable)
+            if (@incremented)
             {
                 cleanupOnFailure(@t, null);
             }
@@ -1588,30 +1586,27 @@ internal unsafe partial class Module1
     {
         // The first pointer-sized slot of the structure holds a GCHandle converted to a pointer.
         // The message string is that handle's target.
-        var @myPtrToIntPtr = new IntPtr(*(void**)@t);
-        var @handle = GCHandle.FromIntPtr(@myPtrToIntPtr);
+        var @handle = GCHandle.FromIntPtr(new IntPtr(*(void**)@t));
         return (string)@handle.Target!;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static gcroot* setMessage(gcroot* @x, string @t)
+    internal static gcroot* setMessage(gcroot* @t, string @message)
     {
-        var @myPtrToIntPtr = new IntPtr(*(void**)@x);
-        var @myVariable = GCHandle.FromIntPtr(@myPtrToIntPtr);
-        @myVariable.Target = @t;
-        return @x;
+        var @handle = GCHandle.FromIntPtr(new IntPtr(*(void**)@t));
+        @handle.Target = @message;
+        return @t;
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void freeHandle(gcroot* @t)
     {
-        var @myPtrToIntPtr = new IntPtr(*(void**)@t);
-        var @myVariable = GCHandle.FromIntPtr(@myPtrToIntPtr);
+        var @handle = GCHandle.FromIntPtr(new IntPtr(*(void**)@t));
         // After freeing, the slot is set to null so a later lookup does not convert a released
         // handle.
-        @myVariable.Free();
+        @handle.Free();
         *(void**)@t = null;
     }
 
@@ -1621,8 +1616,7 @@ internal unsafe partial class Module1
     {
         // The handle is allocated with a null target. setMessage fills it in later, and freeHandle
         // must release it, or the handle leaks.
-        var @myVariable = GCHandle.ToIntPtr(GCHandle.Alloc(null));
-        *(void**)@t = @myVariable.ToPointer();
+        *(void**)@t = GCHandle.ToIntPtr(GCHandle.Alloc(null)).ToPointer();
         return @t;
     }
 
@@ -1634,8 +1628,7 @@ internal unsafe partial class Module1
         // handle.
         if (lockHandle != null)
         {
-            var @myPtrToIntPtr = new IntPtr(lockHandle);
-            return GCHandle.FromIntPtr(@myPtrToIntPtr);
+            return GCHandle.FromIntPtr(new IntPtr(lockHandle));
         }
         return null;
     }
@@ -1667,7 +1660,7 @@ internal unsafe partial class Module1
             setLockObject(new object());
             lockRefCount = 0;
         }
-        lockRefCount = lockRefCount + 1;
+        lockRefCount++;
     }
 
     [SecurityCritical]
@@ -1676,7 +1669,7 @@ internal unsafe partial class Module1
     {
         // The count is not checked for going below zero. Each release must pair with an earlier
         // addLockRef, and the teardown step runs only when the count reaches exactly 0.
-        lockRefCount = lockRefCount + -1;
+        lockRefCount--;
         if (lockRefCount == 0)
         {
             freeLockHandle();
@@ -1748,11 +1741,10 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static int _initatexit_m()
     {
-        bool @myVariable = true;
         int result = 0;
         // The list is set up only when the lock reference succeeds. Otherwise this returns 0 and
         // nothing is allocated.
-        if (acquireLockRef() == @myVariable)
+        if (acquireLockRef())
         {
             // The exit list starts as 256 bytes of unmanaged memory. With 8-byte function pointers
             // in a 64-bit process that holds 32 entries (32 × 8 = 256), which is why the size is
@@ -1773,8 +1765,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static int _initatexit_app_domain()
     {
-        bool @myVariable = true;
-        if (acquireLockRef() == @myVariable)
+        if (acquireLockRef())
         {
             // This uses the same 256-byte, 32-entry layout as the process-wide list, but for the
             // app-domain exit list. The begin pointer is stored encoded.
@@ -1799,11 +1790,8 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static delegate*<void*> resolveMethod(delegate*<void*> @methodToken)
     {
-        var @myVariable = getModuleHandle();
         // The method token travels as a function-pointer value. It is narrowed to int because
         // ResolveMethodHandle takes a 32-bit metadata token.
-        var @myVariable2 = @myVariable.ResolveMethodHandle((int)(nint)@methodToken);
-        var @myVariable3 = @myVariable2.GetFunctionPointer();
-        return (delegate*<void*>)@myVariable3.ToPointer();
+        return (delegate*<void*>)getModuleHandle().ResolveMethodHandle((int)(nint)@methodToken).GetFunctionPointer().ToPointer();
     }
 }
