@@ -66,7 +66,7 @@ namespace nativewebviewlibrary
 		public static extern bool GetWindowPlacement(IntPtr hwnd, ref WINDOWPLACEMENT lpwndpl);
 
 
-		[DllImport ("gdi32", ExactSpelling = true)]
+		[DllImport (WinAPI.Gdi32, ExactSpelling = true)]
 		public static extern int GetDeviceCaps (IntPtr hdc, int nIndex);
 
 

@@ -165,19 +165,19 @@ namespace nativewebviewlibrary.cef
 
             if (CefWebViewController.isSupported())
             {
-                // Policy 2 gets its own request context with no cache path, so it does not use the
-                // global CachePath set by CefWebViewController.init. Every other value uses the
+                // LOAD_NO_CACHE gets its own request context with no cache path, so it does not use
+                // the global CachePath set by CefWebViewController.init. Every other value uses the
                 // global context.
                 switch (_options.cachePolicy)
                 {
-                    case 2:
+                    case CachePolicy.LOAD_NO_CACHE:
                         CefSharp.RequestContext ncRequestContext = new RequestContext(new RequestContextSettings { CachePath = null });
                         // Starts with an empty address. Content arrives later through loadURL or
                         // loadString.
                         _browser = new ChromiumWebBrowser("", ncRequestContext) { Dock = System.Windows.Forms.DockStyle.Fill };
                         break;
-                    case -1:
-                    case 3:
+                    case CachePolicy.LOAD_DEFAULT:
+                    case CachePolicy.LOAD_CACHE_ONLY:
                     default:
                         _browser = new ChromiumWebBrowser("") { Dock = System.Windows.Forms.DockStyle.Fill };
                         break;
@@ -301,7 +301,7 @@ namespace nativewebviewlibrary.cef
                 // applied.
                 _viewport = newViewport;
 
-                WinAPI.SetWindowPos(_webViewWindow, new IntPtr(0), _viewport.x, _viewport.y, _viewport.width, _viewport.height, flags);
+                WinAPI.SetWindowPos(_webViewWindow, IntPtr.Zero, _viewport.x, _viewport.y, _viewport.width, _viewport.height, flags);
                 WinAPI.UpdateWindow(_webViewWindow);
             }
             catch (Exception e)
@@ -732,15 +732,15 @@ namespace nativewebviewlibrary.cef
             _extContext.log(TAG, String.Format("drawViewPortToBitmapData()"));
             WinAPI.Rect rc = new WinAPI.Rect();
             WinAPI.GetWindowRect(_webViewWindow, ref rc);
-            var hestDeltaY = 0;
-            var hestDeltaX = 0;
+            var offsetY = 0;
+            var offsetX = 0;
             var width = rc.right - rc.left;
             var height = rc.bottom - rc.top;
             try
             {
                 _capturedBitmapData = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                using (var m_graphics = Graphics.FromImage(_capturedBitmapData))
-                    m_graphics.CopyFromScreen(rc.left + hestDeltaX, rc.top + hestDeltaY, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
+                using (var graphics = Graphics.FromImage(_capturedBitmapData))
+                    graphics.CopyFromScreen(rc.left + offsetX, rc.top + offsetY, 0, 0, new Size(width, height), CopyPixelOperation.SourceCopy);
                 _extContext.dispatchEvent("drawViewportComplete", NativeWebViewEvent.formatWebViewForEvent(this));
             } catch (Exception e)
             {
